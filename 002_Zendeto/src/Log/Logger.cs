@@ -1,0 +1,62 @@
+using System;
+using System.Collections.Generic;
+
+namespace Zendeto.Log {
+    /// <summary>
+    /// Singleton holding pending entries and output plugins.
+    /// </summary>
+    internal class Logger {
+        public enum Type {
+            Log,
+            Warning,
+            Error,
+            Debug
+        }
+
+        private static volatile Logger instance;
+        private static object syncRoot = new Object();
+
+        private List<Log> logs;
+        private List<LoggerPlugin> loggerPlugins;
+
+        private Logger() {
+            this.loggerPlugins = new List<LoggerPlugin>();
+            this.logs = new List<Log>();
+        }
+
+        public static Logger Instance {
+            get {
+                if (instance == null) {
+                    lock(syncRoot) {
+                        if (instance == null)
+                            instance = new Logger();
+                    }
+                }
+                return (instance);
+            }
+        }
+
+        /// <summary>
+        /// Neither stores entries nor notifies plugins, so getLogToSend always returns an empty
+        /// list.
+        /// </summary>
+        public void Log(Logger.Type type, string message) {
+        }
+
+        public void AddPlugin(LoggerPlugin plugin) {
+            this.loggerPlugins.Add(plugin);
+        }
+
+        /// <summary>
+        /// Returns the live list rather than a copy, so clearLogToSend empties what callers already
+        /// hold.
+        /// </summary>
+        public List<Log> getLogToSend() {
+            return this.logs;
+        }
+
+        public void clearLogToSend() {
+            this.logs.Clear();
+        }
+    }
+}
