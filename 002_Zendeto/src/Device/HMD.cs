@@ -3,6 +3,12 @@ using UnityEngine;
 
 namespace Zendeto.Device {
 	/// <summary>
+	/// A headset: the device that Factory detects and the controller waits for.
+	/// </summary>
+	internal interface HMD : Device {
+	}
+
+	/// <summary>
 	/// IsPresent is always true, so the controller starts analytics on its first poll.
 	/// </summary>
 	internal class GearVRHMD : HMD, Device {
