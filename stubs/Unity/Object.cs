@@ -52,6 +52,26 @@ namespace UnityEngine
 
         public bool activeSelf { get { return mActiveSelf; } }
 
+        /// <summary>
+        /// Activating wakes and enables the scripts that become active in the hierarchy;
+        /// deactivating disables them.
+        /// </summary>
+        public void SetActive(bool value)
+        {
+            if (mActiveSelf == value) return;
+            bool parentActive = transform.parent == null || transform.parent.gameObject.activeInHierarchy;
+            mActiveSelf = value;
+            if (parentActive) transform.activeChanged(value);
+        }
+
+        /// <summary>The first active object of that name.</summary>
+        public static GameObject Find(string name)
+        {
+            foreach (var o in Host.objects)
+                if (o.name == name && o.activeInHierarchy) return o;
+            return null;
+        }
+
         public bool activeInHierarchy
         {
             get { return !mDestroyed && mActiveSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
@@ -83,6 +103,8 @@ namespace UnityEngine
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
 
         internal virtual void awake() { }
+
+        internal virtual void activeChanged(bool active) { }
     }
 
     public class Behaviour : Component
@@ -103,6 +125,13 @@ namespace UnityEngine
 
         public bool isActiveAndEnabled { get { return mEnabled && !mDestroyed && gameObject.activeInHierarchy; } }
 
+        internal override void activeChanged(bool active)
+        {
+            if (!active) { if (mAwoken && mEnabled) Host.send(this, "OnDisable"); }
+            else if (!mAwoken) awake();
+            else if (mEnabled) Host.send(this, "OnEnable");
+        }
+
         internal override void awake()
         {
             if (mAwoken) return;
@@ -121,6 +150,15 @@ namespace UnityEngine
     {
         private Transform mParent;
         internal readonly List<Transform> children = new List<Transform>();
+
+        /// <summary>The object's scripts, then its active children's, see the hierarchy change.</summary>
+        internal override void activeChanged(bool active)
+        {
+            foreach (var c in gameObject.components.ToArray())
+                if (c != this) c.activeChanged(active);
+            foreach (var child in children.ToArray())
+                if (child.gameObject.activeSelf) child.activeChanged(active);
+        }
 
         public Vector3 position { get; set; }
 
