@@ -1,8 +1,10 @@
 // Stand-in for the Unity engine's services that the scripts read: Time, Application, Debug,
-// Camera, Physics, AudioListener, SystemInfo and XR head tracking. The host (Host) sets what a
-// device or the player would.
+// Input, PlayerPrefs, Camera, Physics, AudioListener, SystemInfo and XR head tracking. The host
+// (Host) sets what a device or the player would.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -38,6 +40,8 @@ namespace UnityEngine
 
         public static string loadedLevelName { get { return Host.sceneName; } }
 
+        public static string persistentDataPath { get { return Host.persistentDataPath; } }
+
         internal static void log(string message, string stackTrace, LogType type)
         {
             Console.WriteLine(type == LogType.Log ? message : type + ": " + message);
@@ -51,6 +55,52 @@ namespace UnityEngine
         public static void LogWarning(object message) { Application.log(Convert.ToString(message), "", LogType.Warning); }
         public static void LogError(object message) { Application.log(Convert.ToString(message), "", LogType.Error); }
         public static void LogException(Exception exception) { Application.log(exception.GetType().Name + ": " + exception.Message, exception.StackTrace, LogType.Exception); }
+    }
+
+    public enum KeyCode { Escape = 27 }
+
+    /// <summary>Fed by Host.setKey and Host.setMouseButton.</summary>
+    public static class Input
+    {
+        internal static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
+        internal static readonly HashSet<KeyCode> released = new HashSet<KeyCode>();
+        internal static readonly HashSet<int> buttons = new HashSet<int>();
+
+        public static bool GetKey(KeyCode key) { return keys.Contains(key); }
+        public static bool GetKeyUp(KeyCode key) { return released.Contains(key); }
+        public static bool GetMouseButton(int button) { return buttons.Contains(button); }
+    }
+
+    /// <summary>
+    /// Kept in PlayerPrefs.txt under Application.persistentDataPath, a "key TAB value" line each,
+    /// written by Save.
+    /// </summary>
+    public static class PlayerPrefs
+    {
+        private static string sPath;
+        private static Dictionary<string, string> sValues;
+
+        private static Dictionary<string, string> values()
+        {
+            string path = Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt");
+            if (path != sPath)
+            {
+                sPath = path;
+                sValues = File.Exists(path) ? File.ReadAllLines(path).Select(l => l.Split('\t')).ToDictionary(p => p[0], p => p[1]) : new Dictionary<string, string>();
+            }
+            return sValues;
+        }
+
+        public static bool HasKey(string key) { return values().ContainsKey(key); }
+
+        public static void SetInt(string key, int value) { values()[key] = value.ToString(); }
+
+        public static void Save()
+        {
+            var lines = values().Select(p => p.Key + "\t" + p.Value).ToArray();
+            Directory.CreateDirectory(Application.persistentDataPath);
+            File.WriteAllLines(sPath, lines);
+        }
     }
 
     public sealed class Camera : Behaviour
