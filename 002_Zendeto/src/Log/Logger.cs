@@ -37,10 +37,13 @@ namespace Zendeto.Log {
         }
 
         /// <summary>
-        /// Neither stores entries nor notifies plugins, so getLogToSend always returns an empty
-        /// list.
+        /// Keeps the entry in the pending list and hands it to every plugin. Timer threads log too, so
+        /// the list is locked while it changes and while UnityGateway forwards it.
         /// </summary>
         public void Log(Logger.Type type, string message) {
+            lock (this.logs) this.logs.Add(new Log(type, message));
+            foreach (LoggerPlugin plugin in this.loggerPlugins)
+                plugin.Log(type, message);
         }
 
         public void AddPlugin(LoggerPlugin plugin) {
