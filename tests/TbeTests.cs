@@ -10,7 +10,7 @@ using Xunit;
 
 // The app's jobs T1-T6 through the example's scene (001_TBE/example), with the catalogue's
 // replacement on 127.0.0.1:8642 (started here unless it already runs).
-public class TbeTests
+public partial class TbeTests
 {
     const string Online = "http://127.0.0.1:8642/", Offline = "http://127.0.0.1:1/";
     const string Menu = "App/Canvas/MainMenu/", Row = Menu + "Thumbnails/Scroll/Row/";
@@ -45,7 +45,7 @@ public class TbeTests
     }
 
     /// <summary>The example's scene, started and stepped until its menu shows (or loading gave up).</summary>
-    static Scene start(string data, string url = Online, bool menu = true)
+    static Scene start(string data, string url = Online, bool menu = true, bool dismiss = true)
     {
         catalogue();
         Host.reset();
@@ -53,7 +53,7 @@ public class TbeTests
         scene.build(new Settings { categoriesUrl = url + "categories.json", videosUrl = url + "videos.json", dataPath = data });
         until(scene, () => menu ? scene.app.activeSelf && scene.root.mPlayerControls.m_bInit : scene.loader.mNoInternetText.activeSelf);
         scene.step(2, 0);
-        if (scene.warning.activeSelf) scene.command("click App/Canvas/Warning/OK");
+        if (dismiss && scene.warning.activeSelf) scene.command("click App/Canvas/Warning/OK");
         return scene;
     }
 

@@ -169,4 +169,13 @@ public class ZendetoTests
         metric.Update(null, new RealValueContainer(62));
         Assert.Equal("60", metric.Value);
     }
+
+    [Fact]
+    public void randomStringHasTheLengthAndAlphabetAskedAndRepeatsOnOneInstance()
+    {
+        var toolbox = new Zendeto.Toolbox();
+        string first = toolbox.RandomString(12);
+        Assert.Matches("^[A-Z0-9]{12}$", first);
+        Assert.Equal(first, toolbox.RandomString(12));
+    }
 }

@@ -19,6 +19,7 @@ public class Settings
     public string backgroundUrl = "http://127.0.0.1:8642/background.mp4";
     public string categoryId = "5c0000000000000000000001";
     public string dataPath = Path.Combine(Path.GetTempPath(), "tbe-example");
+    public string headset = "None";
 
     public static Settings parse(string[] args)
     {
@@ -39,6 +40,7 @@ public class Scene
     public ScrollRect scroll;
     public ThumbnailScroller scroller;
     public RectTransform row;
+    public OculusControllers controllers;
     readonly List<GameObject> roots = new List<GameObject>();
     static Canvas.WillRenderCanvases sLayout;
 
@@ -72,6 +74,8 @@ public class Scene
     public void build(Settings s)
     {
         Host.persistentDataPath = s.dataPath;
+        OVRPlugin.systemHeadset = (OVRPlugin.SystemHeadset)Enum.Parse(typeof(OVRPlugin.SystemHeadset), s.headset);
+        OVRInput.connectedControllers = OVRInput.Controller.None;
         var loaderObj = make(null, "Loader");
         var store = loaderObj.AddComponent<OculusStore>();
         loader = loaderObj.AddComponent<Loader>();
@@ -93,7 +97,7 @@ public class Scene
         cam.AddComponent<TBE.TBEngineInitialise>();
         cam.AddComponent<TBE.TBEngineListener>();
         cam.AddComponent<TBE.TBEngineDestroy>();
-        var controllers = make(null, "Controllers").AddComponent<OculusControllers>();
+        controllers = make(null, "Controllers").AddComponent<OculusControllers>();
         controllers.m_OVRInputModule = make(null, "EventSystem").AddComponent<OVRInputModule>();
         controllers.m_GazePointer = make(null, "GazePointer").AddComponent<OVRGazePointer>();
         controllers.m_GazeTransform = cam.transform;
@@ -105,6 +109,8 @@ public class Scene
         controllers.m_LineRendererGoL = make(left, "LaserGo").AddComponent<LineRenderer>();
         controllers.m_LineRendererR = make(right, "Laser").AddComponent<LineRenderer>();
         controllers.m_LineRendererGoR = make(right, "LaserGo").AddComponent<LineRenderer>();
+        // A laser not drawn yet is clear.
+        foreach (var l in new[] { controllers.m_LineRendererL, controllers.m_LineRendererGoL, controllers.m_LineRendererR, controllers.m_LineRendererGoR }) l.startColor = new Color(1, 1, 1, 0);
         make(null, "LoaderTemp").AddComponent<LoaderTemp>();
 
         // Prefabs are assets, not in the scene: kept under an inactive holder.
@@ -201,10 +207,19 @@ public class Scene
         scroller.mButtonRight = button(thumbs, "Right", () => scrollBy(1), false).gameObject;
         var passCode = make(menu, "PassCode", false);
         make(passCode, "Input").AddComponent<InputField>();
-        var noPurchases = make(menu, "NoPurchases", false);
+        button(passCode, "Enter", () => logic.showKeyboard(true));
+        var noPurchases = text(menu, "NoPurchases", "NO PURCHASES YET", false).gameObject;
         var keyboard = make(menu, "Keyboard", false);
+        button(keyboard, "A", () => logic.codeAddCharacter("A"));
+        button(keyboard, "Delete", () => logic.codeRemoveCharacter());
+        button(keyboard, "OK", () => logic.codeConfirm());
         var loginRegister = make(menu, "LoginRegister", false);
-        make(menu, "User").AddComponent<ToggleImage>().img = make(menu, "UserIcon");
+        text(loginRegister, "Text", "LOGIN OR REGISTER");
+        button(menu, "Login", () => logic.toggleLoginRegisterPanel());
+        button(menu, "Purchased", () => logic.setPurchasedCategory());
+        var user = make(menu, "User").AddComponent<ToggleImage>();
+        user.img = image(menu, "UserIcon").gameObject;
+        button(menu, "UserToggle", user.toggleImage);
 
         var vc = make(canvas, "VideoControls", false);
         var videoControls = vc.AddComponent<VideoControls>();
@@ -250,8 +265,8 @@ public class Scene
         logic.mVideoControls = vc;
         logic.mLoader = loaderObj;
         logic.mBackgroundVideo = s.backgroundUrl;
-        logic.m_BufferingCanvasLeft = make(app, "BufferingLeft", false);
-        logic.m_BufferingCanvasRight = make(app, "BufferingRight", false);
+        logic.m_BufferingCanvasLeft = text(app, "BufferingLeft", "BUFFERING", false).gameObject;
+        logic.m_BufferingCanvasRight = text(app, "BufferingRight", "BUFFERING", false).gameObject;
         make(app, "TextureTest").AddComponent<SetTexturesTest>().m_Material = new Material();
 
         root.mCamera = rig;
@@ -291,9 +306,11 @@ public class Scene
     /// <summary>The row's layout: 176 per child; at the left end the scroller's window starts at child 0.</summary>
     void layout()
     {
-        float width = 176 * row.childCount;
+        float width = 176 * row.childCount, before = row.rect.width;
         row.rect = new Rect(0, 0, width, 0);
         row.localPosition = new Vector3(width - 528 - 176 * Math.Max(0, row.childCount - 6) * scroll.horizontalNormalizedPosition, 0, 0);
+        // As Unity's scroll view does, a change of its content's size reports a scroll.
+        if (width != before) scroller.scrollOnValueChanged(new Vector2(scroll.horizontalNormalizedPosition, 0));
     }
 
     /// <summary>Scrolls the row by whole children, as dragging or an arrow does.</summary>
@@ -327,14 +344,15 @@ public class Scene
     }
 
     /// <summary>
-    /// step [N] | click PATH | key NAME | mouse | call PATH TYPE.METHOD [ARG]; a path is the
+    /// step [N] | click PATH | key NAME | mouse | pause true|false (the app's) | connect CONTROLLERS
+    /// (LTrackedRemote,RTrackedRemote or None) | call PATH TYPE.METHOD [ARG]; a path is the
     /// object's, from its root ("App/Canvas/MainMenu/Preview/Download").
     /// </summary>
     public void command(string line)
     {
         var w = line.Trim().Split(new[] { ' ' }, 4, StringSplitOptions.RemoveEmptyEntries);
         var target = w.Length > 1 ? GameObject.Find("/" + w[1]) : null;
-        if (w.Length > 1 && target == null && w[0] != "step" && w[0] != "key") throw new Exception("no active object " + w[1]);
+        if (target == null && (w[0] == "click" || w[0] == "call")) throw new Exception("no active object " + w[1]);
         switch (w[0])
         {
             case "step":
@@ -352,6 +370,14 @@ public class Scene
                 if (key != null) Host.setKey(key.Value, true); else Host.setMouseButton(0, true);
                 step(1);
                 if (key != null) Host.setKey(key.Value, false); else Host.setMouseButton(0, false);
+                step(1);
+                break;
+            case "pause":
+                Host.pause(bool.Parse(w[1]));
+                step(1);
+                break;
+            case "connect":
+                OVRInput.connectedControllers = (OVRInput.Controller)Enum.Parse(typeof(OVRInput.Controller), w[1]);
                 step(1);
                 break;
             case "call":
@@ -372,6 +398,8 @@ public class Scene
     {
         var sb = new StringBuilder();
         sb.AppendLine("frame " + Time.frameCount + ", state " + (app.activeSelf ? logic.mApplicationState.ToString() : "LOADING"));
+        var ray = controllers.m_GazePointer.rayTransform;
+        sb.AppendLine("pointer from " + (ray != null ? ray.name : "nowhere") + (TBE.PInvAudioEngine.running ? ", spatial audio on" : ""));
         foreach (var r in roots) describe(r.transform, "", sb);
         foreach (Transform t in sphere.transform)
             if (t.gameObject.activeInHierarchy) sb.AppendLine("sphere " + t.name);
@@ -384,6 +412,10 @@ public class Scene
         path += t.name;
         var text = t.GetComponent<Text>();
         if (text != null && text.text != "") sb.AppendLine("text " + path + ": " + text.text);
+        var input = t.GetComponent<InputField>();
+        if (input != null) sb.AppendLine("input " + path + ": " + input.text);
+        var line = t.GetComponent<LineRenderer>();
+        if (line != null && line.startColor.a > 0) sb.AppendLine("laser " + path + " alpha " + line.startColor.a.ToString("0.00"));
         var animator = t.GetComponent<Animator>();
         bool selected = animator != null && animator.runtimeAnimatorController != null && animator.runtimeAnimatorController.name.EndsWith("Active");
         if (t.GetComponent<Button>() != null) sb.AppendLine("button " + path + (selected ? " (selected)" : "") + (clickable(t) ? "" : " (faded)"));

@@ -153,12 +153,11 @@ public class Logic : MonoBehaviour
                     mVideoEscapePressed = true;
                 }
 
-                // This sets mVideoEscapePressed rather than mVideoButton0Pressed, so holding the
-                // button calls showVideoControls every frame until the state changes.
+                // The flag keeps a held button from calling showVideoControls every frame.
                 if (Input.GetMouseButton(0) && !mVideoButton0Pressed)
                 {
                     mRootRef.showVideoControls();
-                    mVideoEscapePressed = true;
+                    mVideoButton0Pressed = true;
                 }
                 break;
 
