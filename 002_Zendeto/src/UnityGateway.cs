@@ -217,12 +217,12 @@ internal class UnityGateway : MonoBehaviour
 	{
 		lock (Zendeto.Log.Logger.Instance.getLogToSend())
 		{
-		foreach (Zendeto.Log.Log log in Zendeto.Log.Logger.Instance.getLogToSend())
-		{
-			String logString = log.Timestamp.ToString()+"_@_"+log.Type.ToString()+"_@_"+log.Message;
-			logInFile (logString);
-		}
-		Zendeto.Log.Logger.Instance.clearLogToSend ();
+			foreach (Zendeto.Log.Log log in Zendeto.Log.Logger.Instance.getLogToSend())
+			{
+				String logString = log.Timestamp.ToString()+"_@_"+log.Type.ToString()+"_@_"+log.Message;
+				logInFile (logString);
+			}
+			Zendeto.Log.Logger.Instance.clearLogToSend ();
 		}
 	}
 
