@@ -91,10 +91,10 @@ namespace UnityEngine
             return new Quaternion((f.x + r.z) / t, (f.y + u.z) / t, t / 4, (r.y - u.x) / t);
         }
 
-        /// <summary>Rotates the point: q * p * conjugate(q).</summary>
+        /// <summary>Rotates the point: q * p * inverse(q).</summary>
         public static Vector3 operator *(Quaternion q, Vector3 p)
         {
-            var r = q * new Quaternion(p.x, p.y, p.z, 0) * new Quaternion(-q.x, -q.y, -q.z, q.w);
+            var r = q * new Quaternion(p.x, p.y, p.z, 0) * inverse(q);
             return new Vector3(r.x, r.y, r.z);
         }
 
