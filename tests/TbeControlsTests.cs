@@ -194,6 +194,12 @@ public partial class TbeTests
     [Fact]
     public void theRayAndLasersFollowTheConnectedControllerElseTheHead()
     {
+        Host.reset();
+        var first = new Scene();
+        first.build(new Settings { dataPath = tempDir() });
+        OVRInput.connectedControllers = OVRInput.Controller.LTrackedRemote;
+        first.step(1, 0);
+        hasLine(first, "pointer from Left, spatial audio on");
         var scene = start(tempDir());
         scene.command("connect RTrackedRemote");
         hasLine(scene, "pointer from Right, spatial audio on");

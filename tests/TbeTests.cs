@@ -103,6 +103,19 @@ public partial class TbeTests
         Assert.Null(GameObject.Find("/Loading/Progress"));
         hasLine(scene, "text Loading/NoInternet: NO INTERNET CONNECTION");
         Assert.False(scene.app.activeSelf);
+        scene.loader.mNoInternetText.SetActive(false);
+        scene.loader.LoadData();
+        until(scene, () => scene.loader.mNoInternetText.activeSelf);
+    }
+
+    [Fact]
+    public void anUnreadableCacheOfflineShowsTheNoInternetText()
+    {
+        string data = tempDir();
+        Directory.CreateDirectory(Path.Combine(data, "data"));
+        foreach (string file in new[] { "data/data.000", "data/data.001" }) File.WriteAllText(Path.Combine(data, file), "cut short");
+        var scene = start(data, Offline, false);
+        Assert.False(scene.app.activeSelf);
     }
 
     [Fact]
@@ -154,6 +167,20 @@ public partial class TbeTests
     }
 
     [Fact]
+    public void aFailedThumbnailDownloadIsDroppedAndTheNextOneServed()
+    {
+        string data = tempDir();
+        var scene = start(data);
+        var textures = scene.loader.GetComponent<TextureManager>();
+        var city = scene.row.Find("city-lights").gameObject;
+        textures.requestSprite(Online + "images/missing.png", "missing", city);
+        textures.requestSprite(Offline + "images/city-lights.png", "unreachable", city);
+        textures.requestSprite(Online + "images/city-lights.png", "city-lights", city);
+        until(scene, () => city.GetComponent<Thumbnail>().mSpriteSet);
+        Assert.False(File.Exists(Path.Combine(data, "images/missing.png")));
+    }
+
+    [Fact]
     public void thePreviewShowsTheVideoAndPlaysItsClipWhileHovered()
     {
         var scene = start(tempDir());
@@ -200,6 +227,29 @@ public partial class TbeTests
         scene.command("click " + Menu + "Preview/Cancel");
         hasLine(scene, "button " + Menu + "Preview/Download");
         Assert.Empty(Directory.GetFiles(Path.Combine(data, "videos")));
+        silent.Stop();
+    }
+
+    [Fact]
+    public void cancellingAnAmbisonicDownloadWhoseVideoIsDoneCancelsItsSound()
+    {
+        var silent = new TcpListener(IPAddress.Loopback, 0);
+        silent.Start();
+        string data = tempDir(), file = Path.Combine(data, "videos/mountain-sunrise.mp4");
+        var scene = start(data);
+        scene.logic.mActiveVideoObj.mIsAmbisonic = true;
+        scene.logic.mActiveVideoObj.mSpatialSoundFileUrl = "http://127.0.0.1:" + ((IPEndPoint)silent.LocalEndpoint).Port + "/never.tbe";
+        foreach (string cancel in new[] { "click " + Menu + "Preview/Cancel", "call " + Menu + "Preview Preview.downloadOrPlay" })
+        {
+            File.Delete(file);
+            scene.command("click " + Menu + "Preview/Download");
+            until(scene, () => File.Exists(file));
+            scene.step(61, 0);
+            hasLine(scene, "text " + Menu + "Preview/Cancel/Text: 50%");
+            scene.command(cancel);
+            hasLine(scene, "button " + Menu + "Preview/Download");
+            scene.step(61, 0);
+        }
         silent.Stop();
     }
 

@@ -2,8 +2,10 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using UnityEngine;
 using Xunit;
+using Zendeto;
 using Zendeto.Device;
 using Zendeto.Metric;
 
@@ -106,6 +108,36 @@ public class ZendetoTests
         Assert.Contains("\nZendetoVR : Start() called with appID=app\n", "\n" + game.Value.console);
         Assert.Contains("\nError: ZendetoVR : CreateMetrics() called from OculusHMD\n", game.Value.console);
         Assert.DoesNotContain("Exception", game.Value.console);
+    }
+
+    [Fact]
+    public void collectionSwitchedOffBeforeTheHeadsetIsFoundLoopsOnlyOnceSwitchedOn()
+    {
+        // In this process, as a game that switches collection off before starting it.
+        string log = Path.GetTempFileName();
+        int loops = 0;
+        Application.LogCallback count = (message, stack, type) => { if (message.EndsWith("SendRecurrentMetrics() called")) Interlocked.Increment(ref loops); };
+        Environment.SetEnvironmentVariable("ZENDETO_VR_SDK", "OculusDk2");
+        Environment.SetEnvironmentVariable("ZENDETO_NATIVE_LOG", log);
+        Application.logMessageReceived += count;
+        try
+        {
+            DataCollector.Active = false;
+            DataCollector.Start("app", "secret");
+            for (int i = 0; i < 250 && !File.ReadAllText(log).Contains("zendetoConnect"); i++) Thread.Sleep(20);
+            Thread.Sleep(1200);
+            Assert.Equal(0, loops);
+            DataCollector.Active = true;
+            Thread.Sleep(1500);
+            Assert.True(loops > 0);
+        }
+        finally
+        {
+            DataCollector.Active = false;
+            Application.logMessageReceived -= count;
+            Environment.SetEnvironmentVariable("ZENDETO_VR_SDK", null);
+            Environment.SetEnvironmentVariable("ZENDETO_NATIVE_LOG", null);
+        }
     }
 
     [Theory]

@@ -96,8 +96,8 @@ public class Loader : MonoBehaviour
 
 	public void LoadData () {
 
-		if ((!LocalDataExists () && mInternetConnection) || mInternetConnection) {
-			// we redownload the data ignoring local cache
+		if (!LocalDataExists () || mInternetConnection) {
+			// we redownload the data ignoring local cache, or when there is no cache
 			StartCoroutine (wwwDownloadData());
 
 		} else {
@@ -250,15 +250,21 @@ public class Loader : MonoBehaviour
 
 		Debug.Log ("Loading local data");
 
-		parseCategoryData (DecryptFileToString (mCategoryDataPath));
-		mIsDoneLoadingCategoryData = true;
-		mCategoryDataDownloadProgress = 1.0f;
+		try {
+			parseCategoryData (DecryptFileToString (mCategoryDataPath));
+			mIsDoneLoadingCategoryData = true;
+			mCategoryDataDownloadProgress = 1.0f;
 				
-		parseVideoData (DecryptFileToString (mVideoDataPath));
-		mIsDoneLoadingVideoData = true;
-		mVideoDownloadDataProgress = 1.0f;
+			parseVideoData (DecryptFileToString (mVideoDataPath));
+			mIsDoneLoadingVideoData = true;
+			mVideoDownloadDataProgress = 1.0f;
 
-		mIsDoneLoadingStoreData = true;
+			mIsDoneLoadingStoreData = true;
+		} catch (Exception e) {
+			Debug.Log ("Error reading cached data: " + e.ToString ());
+			mProgressSlider.gameObject.SetActive (false);
+			mNoInternetText.gameObject.SetActive (true);
+		}
 	}
 
 	private IEnumerator wwwDownloadData () {
@@ -280,6 +286,8 @@ public class Loader : MonoBehaviour
 				StartCoroutine (wwwDownloadVideoData ());
 			} catch (Exception e) {
 				Debug.Log ("Error parsing JSON category data: " + e.ToString ());
+				mProgressSlider.gameObject.SetActive (false);
+				mNoInternetText.gameObject.SetActive (true);
 			}
 		}
 	}
@@ -303,6 +311,10 @@ public class Loader : MonoBehaviour
 				EncryptTextToFile (mVideoDataPath, videoDataDownload.text);
 			} catch (Exception e) {
 				Debug.Log ("Error parsing JSON video data: " + e.ToString ());
+				if (!mIsDoneLoadingVideoData) {
+					mProgressSlider.gameObject.SetActive (false);
+					mNoInternetText.gameObject.SetActive (true);
+				}
 			}
 		}
 	}
@@ -394,14 +406,14 @@ public class Loader : MonoBehaviour
 
 			// Create or open the specified file.			
 			string encryptedFile = outputFile;
-			FileStream fsEncrypted = new FileStream(encryptedFile, FileMode.Create);
+			using FileStream fsEncrypted = new FileStream(encryptedFile, FileMode.Create);
 			
 			// Create a RijndaelManaged object
 			RijndaelManaged RMCrypto = new RijndaelManaged();
 			
 			// Create a CryptoStream using the FileStream 
 			// and the passed key and initialization vector (IV).
-			CryptoStream csEncrypt = new CryptoStream(fsEncrypted,
+			using CryptoStream csEncrypt = new CryptoStream(fsEncrypted,
 			                                          RMCrypto.CreateEncryptor(Key, Key),
 			                                          CryptoStreamMode.Write);
 			
@@ -430,17 +442,17 @@ public class Loader : MonoBehaviour
 		byte[] Key = UE.GetBytes(key);	
 		
 		// Create a file stream to read the encrypted file back.
-		FileStream fsCrypt = new FileStream(inputFile, FileMode.Open);
+		using FileStream fsCrypt = new FileStream(inputFile, FileMode.Open);
 		
 		// Create a RijndaelManaged object
 		RijndaelManaged RMCrypto = new RijndaelManaged();
 		
 		// Create a CryptoStream using the FileStream and the passed key and initialization vector (IV).
-		CryptoStream csDecrypt = new CryptoStream(fsCrypt,
+		using CryptoStream csDecrypt = new CryptoStream(fsCrypt,
 		                                          RMCrypto.CreateDecryptor(Key, Key), 
 		                                          CryptoStreamMode.Read);	
 		// Read the decrypted bytes from the decrypting stream and place them in a StreamReader.
-		StreamReader sReader = new StreamReader(csDecrypt, System.Text.Encoding.UTF8, true);
+		using StreamReader sReader = new StreamReader(csDecrypt, System.Text.Encoding.UTF8, true);
 		decryptedMsg = sReader.ReadToEnd();
 		
 		//close streams

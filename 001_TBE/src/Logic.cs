@@ -549,7 +549,7 @@ public class Logic : MonoBehaviour
 
     public void setAppState(AppState state)
     {
-		if(mOVRPlatform != null)
+		if(mOVRPlatform == null)
         {
             mOVRPlatform = this.GetComponent<OVRPlatformMenu>();
         }

@@ -44,22 +44,23 @@ public class OculusControllers : MonoBehaviour
         bool isConnectedL = OVRInput.IsControllerConnected(OVRInput.Controller.LTrackedRemote);
         bool isConnectedR = OVRInput.IsControllerConnected(OVRInput.Controller.RTrackedRemote);
 
-        // The cached flags make the first frame assign the ray even when nothing changed; when
-        // both change together, the right controller wins because it is checked last.
+        // The cached flags make the first frame assign the ray even when nothing changed; a side
+        // that changes to disconnected hands the ray to the other side; when both change
+        // together, the right controller wins if connected because it is checked last.
         if (isConnectedL != m_PrevControllerConnectedL || !m_PrevControllerConnectedCachedL)
         {
             m_PrevControllerConnectedL = isConnectedL;
             m_PrevControllerConnectedCachedL = true;
-            m_OVRInputModule.rayTransform = m_LeftControllerTransform;
-            m_GazePointer.rayTransform = m_LeftControllerTransform;
+            m_OVRInputModule.rayTransform = isConnectedL ? m_LeftControllerTransform : m_RightControllerTransform;
+            m_GazePointer.rayTransform = isConnectedL ? m_LeftControllerTransform : m_RightControllerTransform;
         }
 
         if (isConnectedR != m_PrevControllerConnectedR || !m_PrevControllerConnectedCachedR)
         {
             m_PrevControllerConnectedR = isConnectedR;
             m_PrevControllerConnectedCachedR = true;
-            m_OVRInputModule.rayTransform = m_RightControllerTransform;
-            m_GazePointer.rayTransform = m_RightControllerTransform;
+            m_OVRInputModule.rayTransform = isConnectedR ? m_RightControllerTransform : m_LeftControllerTransform;
+            m_GazePointer.rayTransform = isConnectedR ? m_RightControllerTransform : m_LeftControllerTransform;
         }
 
         if (!isConnectedL && !isConnectedR)

@@ -186,6 +186,10 @@ public class Preview : MonoBehaviour
 		mPreviewEnterTime = 0;
 		mPreviewExitTime = 0;
 		mResetNeeded = false;
+		mPreviewInProgress = false;
+		if (mPreviewSpinner.gameObject.activeSelf) {
+			mPreviewSpinner.gameObject.SetActive (false);
+		}
 		mPreviewControls.Stop ();
 		resetPreviewAnimations ();
 		showMainImageImmediately ();
@@ -309,9 +313,11 @@ public class Preview : MonoBehaviour
     public void downloadCancel(){
 		if (mVideoState == VideoState.STATE_DOWNLOADING && mCanStartAnotherAction) {
 			// This is looked up again rather than using the cached field, because refreshStatus
-			// rewrites it every frame.
+			// rewrites it every frame. The video part may be done while the sound part runs.
 			mDownload = mDownloadManagerRef.get (mVideo.mTitleSlug);
-			mDownload.cancel ();
+			if (mDownload != null) {
+				mDownload.cancel ();
+			}
 
 			if (mVideo.mIsAmbisonic) {
 				mDownloadSound = mDownloadManagerRef.get (mVideo.mTitleSlug + "_TBE");
@@ -379,7 +385,13 @@ public class Preview : MonoBehaviour
 		// Cancel download
 		else if (mVideoState == VideoState.STATE_DOWNLOADING) {
 			mDownload = mDownloadManagerRef.get (mVideo.mTitleSlug);
-			mDownload.cancel ();
+			if (mDownload != null) {
+				mDownload.cancel ();
+			}
+			mDownloadSound = mDownloadManagerRef.get (mVideo.mTitleSlug + "_TBE");
+			if (mDownloadSound != null) {
+				mDownloadSound.cancel ();
+			}
 		}
 	}
 

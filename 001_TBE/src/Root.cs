@@ -322,6 +322,7 @@ public class Root : MonoBehaviour
         mAnimator.ResetTrigger("controlsHideVideo");
         mAnimator.ResetTrigger("controlsHide");
         mAnimator.ResetTrigger("controlsShow");
+        mAnimator.ResetTrigger("videoHide");
         mAnimator.ResetTrigger("videoShow");
         mAnimator.ResetTrigger("videoStop");
         mAnimator.ResetTrigger("cancelTransition");
@@ -382,8 +383,8 @@ public class Root : MonoBehaviour
 
     public void videoEnded()
     {
-        // Ignored for looping clips. mVideoEndedCount is set only here, so this path shows
-        // controls once.
+        // Ignored for looping clips. mVideoEndedCount is set here and cleared when a video is
+        // ready, so this path shows controls once a video.
         if (!mVideoEnded && !videoLoop() && mVideoEndedCount == 0)
         {
             mVideoEndedCount = 1;
@@ -406,6 +407,7 @@ public class Root : MonoBehaviour
         mAnimator.SetTrigger("videoShow");
         mSeekPosition = 0;
         mVideoEnded = false;
+        mVideoEndedCount = 0;
     }
 
     private void resetMainMenuVideo()

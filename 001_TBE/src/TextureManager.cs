@@ -267,13 +267,13 @@ public class TextureManager : MonoBehaviour
 
     /// <summary>
     /// Writes the response to m_FilePath, so on a later frame File.Exists succeeds and Update moves
-    /// on to loading.
+    /// on to loading. A failed or empty download drops the request, so the queue moves on.
     /// </summary>
     IEnumerator downloadImage()
     {
         var www = new WWW(m_CurrentRequest.m_Url);
         yield return www;
-        if (www.isDone && www.bytesDownloaded > 0)
+        if (www.isDone && string.IsNullOrEmpty(www.error) && www.bytesDownloaded > 0)
         {
             // The file has downloaded, write it to disk
             byte[] imageData = www.bytes;
@@ -282,6 +282,15 @@ public class TextureManager : MonoBehaviour
 
             m_CurrentRequest.m_IsDownloading = false;
             yield return null;
+        }
+        else
+        {
+            www.Dispose();
+            m_Requests.Remove(m_CurrentRequest.m_Slug);
+            m_RequestsOrder.Remove(m_CurrentRequest.m_Slug);
+            m_CurrentRequest = null;
+            m_ProcessCountdown = 0.0f;
+            m_IsBusy = false;
         }
     }
 

@@ -52,7 +52,7 @@ public class ThumbnailScroller : MonoBehaviour {
                         alpha = 1.0f;
                     }
                 }
-                else if (lerp > 0.5f)
+                else if (lerp >= 0.5f)
                 {
                     if (i == first)
                     {

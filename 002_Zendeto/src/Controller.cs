@@ -176,12 +176,12 @@ namespace Zendeto {
             if (deviceFactory.Hmd.IsPresent) {
 
                 // Stop timer
-                StartAnalytics(appID, appSecret);
                 this.checkIfHMDConnectedTimer.Change(Timeout.Infinite, Timeout.Infinite);
+                StartAnalytics(appID, appSecret);
 
-                // Start main timer
+                // Start main timer, stopped while paused or deactivated until OnResume starts it
                 TimerCallback mainTimerCallback = new TimerCallback(SendRecurrentMetrics);
-                mainTimer = new Timer(mainTimerCallback, this, 0, mainLoopInterval);
+                mainTimer = new Timer(mainTimerCallback, this, isPlaying ? 0 : Timeout.Infinite, isPlaying ? mainLoopInterval : Timeout.Infinite);
             }
             else {
                 Logger.Instance.Log(Logger.Type.Error, "deviceFactory.Hmd.IsPresent == false, no metric will be set.");

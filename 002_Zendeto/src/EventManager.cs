@@ -44,7 +44,7 @@ namespace Zendeto {
 
         public static void TrackEvent(string eventName, float value)
         {
-            zendetoSendCustomEvent(eventName, value.ToString(), DataType.Float);
+            zendetoSendCustomEvent(eventName, value.ToString(System.Globalization.CultureInfo.InvariantCulture), DataType.Float);
         }
     }
 }

@@ -173,7 +173,7 @@ internal class UnityGateway : MonoBehaviour
         }
         } catch (Exception e)
         {
-            Debug.Log("Heatmap problem");
+            Debug.Log("Heatmap problem: " + e);
         }
 	}
 

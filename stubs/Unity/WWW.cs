@@ -52,7 +52,15 @@ namespace UnityEngine
             }
             catch (WebException e) when (e.Response is HttpWebResponse response)
             {
+                // As the engine does, an HTTP error keeps the body the server sent with it.
                 mError = (int)response.StatusCode + " " + response.StatusDescription;
+                using (var stream = response.GetResponseStream())
+                using (var buffer = new MemoryStream())
+                {
+                    stream.CopyTo(buffer);
+                    mBytes = buffer.ToArray();
+                    mLoaded = mBytes.Length;
+                }
             }
             catch (Exception e)
             {
@@ -65,7 +73,7 @@ namespace UnityEngine
 
         public float progress { get { return mDone ? 1f : mLength > 0 ? (float)mLoaded / mLength : 0f; } }
 
-        /// <summary>Null unless the fetch failed (for HTTP, "404 Not Found" and the like).</summary>
+        /// <summary>Null unless the fetch failed (for HTTP, "404 Not Found" and the like, with the body in bytes).</summary>
         public string error { get { return mDone ? mError : null; } }
 
         public byte[] bytes { get { return mDone ? mBytes : new byte[0]; } }
