@@ -15,7 +15,7 @@ namespace Zendeto {
         private static extern int zendetoConnect(string app_id, string app_secret);
 
         [DllImport(dllLocation, CharSet = CharSet.Ansi)]
-		private static extern int zendetoSetMetric(int metricType, string jsonPath, string metricKey, string metricValue, [MarshalAs(UnmanagedType.I1)] bool x);
+		private static extern int zendetoSetMetric(int metricType, string jsonPath, string metricKey, string metricValue, [MarshalAs(UnmanagedType.I1)] bool isNumeric);
 
         [DllImport(dllLocation, CharSet = CharSet.Ansi)]
         private static extern int zendetoOnDisable();
@@ -33,9 +33,8 @@ namespace Zendeto {
        /// </summary>
        public int Connect(string app_id, string app_secret)
         {
-            int result;
             Logger.Instance.Log(Logger.Type.Log, "Try to connect");
-            if ((result = zendetoConnect(app_id, app_secret)) == 0)
+            if (zendetoConnect(app_id, app_secret) == 0)
             {
                 Logger.Instance.Log(Logger.Type.Log, "App connected with Zendeto VR");
                 return (0);
@@ -56,12 +55,7 @@ namespace Zendeto {
             // This function is used to send metrics to the back-end
 			Logger.Instance.Log(Logger.Type.Log, "SetMetric : " + jsonPath + "/" + key + "/" + value);
 
-			String p		= jsonPath;
-			String k		= key;
-			String v		= value;
-			int result = zendetoSetMetric (type, p, k, v, isNumeric);
-
-            return (result);
+			return zendetoSetMetric (type, jsonPath, key, value, isNumeric);
         }
 
 		public void OnDisable() {
