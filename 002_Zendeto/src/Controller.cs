@@ -215,7 +215,7 @@ namespace Zendeto {
 
             // SendMetrics
             foreach (Metric.Metric metric in MetricPool.Instance.GetListOfStaticMetrics()) {
-                if (!emergencyStop && nativeWrapper.SetMetric(0, metric.Path, metric.Key, metric.Value, metric.isNumeric) != 0) {
+                if (!emergencyStop && nativeWrapper.SetMetric((int)Metric.Metric.Type.Static, metric.Path, metric.Key, metric.Value, metric.isNumeric) != 0) {
                     emergencyStop = true;
                 }
             }
@@ -230,7 +230,7 @@ namespace Zendeto {
 
             // SendMetrics
             foreach (Metric.Metric metric in MetricPool.Instance.GetListOfDynamicMetrics()) {
-                if (!emergencyStop && nativeWrapper.SetMetric(1, metric.Path, metric.Key, metric.Value, metric.isNumeric) != 0) {
+                if (!emergencyStop && nativeWrapper.SetMetric((int)Metric.Metric.Type.Dynamic, metric.Path, metric.Key, metric.Value, metric.isNumeric) != 0) {
                     emergencyStop = true;
                 }
             }
