@@ -41,7 +41,7 @@ namespace Zendeto.Device {
 		private string smartphoneID;
 		private ImmutableMetric deviceID;
 		private ImmutableMetric deviceModel;
-        private ImmutableMetric deviceKind;
+        private ImmutableMetric deviceBrand;
 
         public bool IsPresent {
 			get {
@@ -52,10 +52,8 @@ namespace Zendeto.Device {
 		public void CreateMetrics() {
 			this.deviceModel		= new ImmutableMetric("d.headset", "model", "Google Cardboard");
 			MetricPool.Instance.AddMetric(this.deviceModel);
-            // The stored value is a brand under the "brand" key, even though the field is named
-            // deviceKind.
-            this.deviceKind = new ImmutableMetric("d.headset", "brand", "Google");
-            MetricPool.Instance.AddMetric(this.deviceKind);
+            this.deviceBrand = new ImmutableMetric("d.headset", "brand", "Google");
+            MetricPool.Instance.AddMetric(this.deviceBrand);
 		}
 	}
 }

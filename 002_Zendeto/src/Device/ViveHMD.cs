@@ -13,7 +13,7 @@ namespace Zendeto.Device
 
         private Metric.ImmutableMetric deviceID = null;
         Zendeto.Metric.ImmutableMetric deviceModel = null;
-        Zendeto.Metric.ImmutableMetric deviceKind = null;
+        Zendeto.Metric.ImmutableMetric deviceBrand = null;
 
         public ViveHMD()
         {
@@ -33,9 +33,8 @@ namespace Zendeto.Device
         {
             deviceModel = new Metric.ImmutableMetric("d.headset", "model", "HTC Vive");
             Metric.MetricPool.Instance.AddMetric(deviceModel);
-            // The field is named deviceKind but holds the "brand" entry.
-            deviceKind = new Metric.ImmutableMetric("d.headset", "brand", "HTC");
-            Metric.MetricPool.Instance.AddMetric(deviceKind);
+            deviceBrand = new Metric.ImmutableMetric("d.headset", "brand", "HTC");
+            Metric.MetricPool.Instance.AddMetric(deviceBrand);
         }
     }
 }
