@@ -241,9 +241,7 @@ public class Loader : MonoBehaviour
 	}
 
 	private string escape (string url) {
-		string ret = string.Empty;
-
-		return ret;
+		return string.Empty;
 	}
 
 	private void localDownloadData () {
@@ -349,8 +347,7 @@ public class Loader : MonoBehaviour
 	}
 	
 	public byte[] decode(string str) {
-		byte[] b = System.Convert.FromBase64String(str);
-		return b;
+		return System.Convert.FromBase64String(str);
 	}
 	
 	public static string decryptRJ256(byte[] cypher) {
@@ -405,8 +402,7 @@ public class Loader : MonoBehaviour
 			byte[] buffer = System.Text.Encoding.UTF8.GetBytes(text);
 
 			// Create or open the specified file.			
-			string encryptedFile = outputFile;
-			using FileStream fsEncrypted = new FileStream(encryptedFile, FileMode.Create);
+			using FileStream fsEncrypted = new FileStream(outputFile, FileMode.Create);
 			
 			// Create a RijndaelManaged object
 			RijndaelManaged RMCrypto = new RijndaelManaged();

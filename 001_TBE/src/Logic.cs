@@ -331,7 +331,7 @@ public class Logic : MonoBehaviour
             {
                 // A copy is taken so each click listener keeps its own slug.
                 string catSlug = c.mSlug;
-                GameObject newCategory = Instantiate(mCategoryPrefab) as GameObject;
+                GameObject newCategory = Instantiate(mCategoryPrefab);
                 Button newCategoryButton = newCategory.GetComponent<Button>();
                 newCategory.name = c.mSlug;
                 newCategoryButton.onClick.AddListener(delegate { this.setCategory(catSlug); });
@@ -347,7 +347,7 @@ public class Logic : MonoBehaviour
         }
 
         //delimeter
-        GameObject newEmptyCategory = Instantiate(mCategoryEmptyPrefab) as GameObject;
+        GameObject newEmptyCategory = Instantiate(mCategoryEmptyPrefab);
         newEmptyCategory.name = "category-delimeter";
         newEmptyCategory.transform.SetParent(mCategoryParent.transform, false);
 
@@ -380,13 +380,12 @@ public class Logic : MonoBehaviour
             {
                 // Copies for the click closure so each button previews its own video.
                 Video cacheVideo = v;
-                GameObject newThumb = Instantiate(mThumbnailPrefab) as GameObject;
+                GameObject newThumb = Instantiate(mThumbnailPrefab);
                 newThumb.name = v.mTitleSlug;
                 newThumb.GetComponent<Thumbnail>().setVideoData(cacheVideo, mLoader.gameObject);
-                GameObject goRef = newThumb;
                 newThumb.GetComponentInChildren<Button>().onClick.AddListener(() =>
                 {
-                    setPreviewData(goRef, cacheVideo, false);
+                    setPreviewData(newThumb, cacheVideo, false);
                 });
                 newThumb.transform.SetParent(mThumbnailParent.transform, false);
                 if (newThumbCount == 0)
@@ -446,7 +445,7 @@ public class Logic : MonoBehaviour
 
     void addEmptyThumbnail()
     {
-        GameObject newEmptyThumbnail = Instantiate(mThumbnailEmptyPrefab) as GameObject;
+        GameObject newEmptyThumbnail = Instantiate(mThumbnailEmptyPrefab);
         newEmptyThumbnail.name = "emptyThumbnail";
         newEmptyThumbnail.transform.SetParent(mThumbnailParent.transform, false);
     }

@@ -93,7 +93,6 @@ public class TextureManager : MonoBehaviour
                 // This branch runs again every frame for the same request: download, then load,
                 // then apply. The m_IsDownloading and m_IsUploading flags keep each coroutine from
                 // starting twice.
-                string filePath = m_CurrentRequest.m_Slug;
                 // Check if the file exists in the textures library
                 if ((m_Textures.ContainsKey(m_CurrentRequest.m_Slug) && m_Sprites.ContainsKey(m_CurrentRequest.m_Slug)))
                 {
@@ -276,8 +275,7 @@ public class TextureManager : MonoBehaviour
         if (www.isDone && string.IsNullOrEmpty(www.error) && www.bytesDownloaded > 0)
         {
             // The file has downloaded, write it to disk
-            byte[] imageData = www.bytes;
-            File.WriteAllBytes(m_CurrentRequest.m_FilePath, imageData);
+            File.WriteAllBytes(m_CurrentRequest.m_FilePath, www.bytes);
             www.Dispose();
 
             m_CurrentRequest.m_IsDownloading = false;

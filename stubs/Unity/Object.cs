@@ -42,7 +42,7 @@ namespace UnityEngine
         /// <summary>
         /// Clones the object with its children; references inside the tree point at the clones.
         /// </summary>
-        public static Object Instantiate(Object original) { return ((GameObject)original).cloneTree(); }
+        public static T Instantiate<T>(T original) where T : Object { return (T)(Object)(original as GameObject).cloneTree(); }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
